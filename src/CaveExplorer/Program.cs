@@ -1,7 +1,6 @@
 #region Using Statements
 using System;
 using CocosSharp;
-using CaveExplorer.Helpers;
 #endregion
 
 namespace CaveExplorer

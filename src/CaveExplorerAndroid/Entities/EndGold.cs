@@ -2,8 +2,6 @@ using System;
 
 using CocosSharp;
 
-using CaveExplorer.Helpers;
-
 namespace CaveExplorerAndroid.Entities
 {
     /// <summary>

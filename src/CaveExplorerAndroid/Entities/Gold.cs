@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using CocosSharp;
 
-using CaveExplorer.Helpers;
-
 namespace CaveExplorerAndroid.Entities
 {
     /// <summary>
