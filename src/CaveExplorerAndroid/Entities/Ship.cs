@@ -46,17 +46,10 @@ namespace CaveExplorerAndroid.Entities
             if(touches.Count > 0)
             {
                 // Follows a drag only when the touch is within 128 units, so a far tap does not
-                // move the ship.
+                // move the ship; the move ends at Y 32 or more.
                 if (Position.IsNear(touches[0].Location, 128.0f) == true)
                 {
-                    RunAction(new CCMoveTo(0.1f, new CCPoint(touches[0].Location.X, touches[0].Location.Y)));
-                }
-
-                // Keeps Y at 32 or more; this checks the position before the 0.1 s move ends, so
-                // the move can still bring it lower.
-                if (PositionY - 32 <= 0)
-                {
-                    PositionY = 32;
+                    RunAction(new CCMoveTo(0.1f, new CCPoint(touches[0].Location.X, System.Math.Max(32, touches[0].Location.Y))));
                 }
             }
         }
