@@ -160,8 +160,9 @@ namespace CocosSharp
 
         public void Unschedule(Action<float> selector) => timers.RemoveAll(timer => timer.Callback == selector);
 
-        // Calls each callback that is due in this frame (the frame nearest its time), with the time since its last call; a callback that
-        // unschedules, removes or disposes this node ends its turn for the frame.
+        // Calls each callback that is due in this frame (the frame nearest its time), with the time
+        // since its last call; a callback that unschedules, removes or disposes this node ends its
+        // turn for the frame.
         internal void StepTimers(float dt)
         {
             foreach (var timer in timers.ToList())
