@@ -20,6 +20,12 @@ namespace CaveExplorer.Tests
             CCUserDefault.SharedUserDefault.Flush();
         }
 
+        // The life icons shown, by tag.
+        static IEnumerable<Node> Lives(List<Node> screen) => screen.Where(node => node.Type == "CCSprite" && node.Tag > 0);
+
+        static string StoredHighScore() =>
+            XElement.Load(Path.Combine(AppContext.BaseDirectory, "UserDefault.xml")).Element("highscore").Value;
+
         // Wall rows by height: the blocks of the left wall (x = 32 + 64 i) and of the right one (x = 1334 - 64 i).
         static List<(int Y, int Left, int Right)> Rows(List<Node> screen) => screen.Where(node => node.Type == "Block")
             .GroupBy(node => node.Y).OrderByDescending(row => row.Key)
@@ -35,7 +41,7 @@ namespace CaveExplorer.Tests
             Assert.True(play.Shows("Shoot them all, hit gold. Avoid wall or bomb!"));
             Assert.Equal((683, 512), (play.Ship.X, play.Ship.Y));
             Assert.Equal(new[] { (1, 32, 966), (2, 96, 966), (3, 160, 966) },
-                play.Screen.Where(node => node.Type == "CCSprite" && node.Tag > 0).Select(node => (node.Tag, node.X, node.Y)));
+                Lives(play.Screen).Select(node => (node.Tag, node.X, node.Y)));
             Assert.Contains(play.Screen, node => node.Type == "CCDrawNode");
             Assert.Equal(new[] { "hd" }, play.Application.ContentSearchPaths);
             Assert.Equal(2, CCSprite.DefaultTexelToContentSizeRatio);
@@ -101,7 +107,7 @@ namespace CaveExplorer.Tests
             var play = Play.Run(Script);
 
             Assert.Contains(afterFirst, node => node.Type == "Ship" && node.X == 683 && node.Y == 949);
-            Assert.Equal(new[] { 1, 2 }, afterFirst.Where(node => node.Type == "CCSprite" && node.Tag > 0).Select(node => node.Tag));
+            Assert.Equal(new[] { 1, 2 }, Lives(afterFirst).Select(node => node.Tag));
             Assert.Contains(over, node => node.Text != null && node.Text.StartsWith("Game over!! score: "));
             Assert.Contains(over, node => node.Text == "New High Score!!");
             Assert.True(play.Shows("---START AGAIN---"));
@@ -180,7 +186,7 @@ namespace CaveExplorer.Tests
             var play = Play.Run(Script);
 
             Assert.DoesNotContain(restarted, node => node.Type == "EndGold" || node.Text == "---START AGAIN---");
-            Assert.Equal(new[] { 1, 2, 3 }, restarted.Where(node => node.Type == "CCSprite" && node.Tag > 0).Select(node => node.Tag));
+            Assert.Equal(new[] { 1, 2, 3 }, Lives(restarted).Select(node => node.Tag));
             Assert.Equal((683, 512), (play.Ship.X, play.Ship.Y));
             Assert.True(play.Shows("score = 110"));
             Assert.Contains(play.Screen, node => node.Type == "Block" && node.Y < 0);
@@ -193,8 +199,7 @@ namespace CaveExplorer.Tests
             var over = Play.Run(p => p.GameOver()).Screen.Single(node => node.Text != null && node.Text.StartsWith("Game over!! score: "));
             var score = over.Text.Substring("Game over!! score: ".Length);
 
-            var stored = XElement.Load(Path.Combine(AppContext.BaseDirectory, "UserDefault.xml")).Element("highscore").Value;
-            Assert.Equal(score, stored);
+            Assert.Equal(score, StoredHighScore());
             Assert.True(Play.Run(p => new[] { "show" }).Shows("High score = " + score));
         }
 
@@ -258,7 +263,7 @@ namespace CaveExplorer.Tests
 
             Assert.Equal((31, 920), (play.Ship.X, play.Ship.Y));
             Assert.Contains(play.Screen, node => node.Type == "Block" && node.X == 32 && node.Y > 856);
-            Assert.Equal(3, play.Screen.Count(node => node.Type == "CCSprite" && node.Tag > 0));
+            Assert.Equal(3, Lives(play.Screen).Count());
         }
 
         [Fact]
@@ -331,7 +336,7 @@ namespace CaveExplorer.Tests
 
             Assert.False(play.Shows("New High Score!!"));
             Assert.True(play.Shows("High score = 1000000"));
-            Assert.Equal("1000000", XElement.Load(Path.Combine(AppContext.BaseDirectory, "UserDefault.xml")).Element("highscore").Value);
+            Assert.Equal("1000000", StoredHighScore());
         }
     }
 }
