@@ -290,10 +290,12 @@ namespace CaveExplorer
             startAgainLabel.PositionY = VisibleBoundsWorldspace.Center.Y + 130;
             startAgainLabel.ZOrder = 120;
             startAgainLabel.Visible = true;
+            // The label and its touch listener are added the first time only; later the button is
+            // shown again. HandleInput ignores touches while the button label is hidden.
+            if (startAgainLabel.Parent == this)
+                return;
             AddChild(startAgainLabel);
 
-            // A new touch listener is added each time the button is shown. HandleInput ignores
-            // touches while the button label is hidden.
             var touchListener = new CCEventListenerTouchAllAtOnce
             {
                 OnTouchesEnded = HandleInput
