@@ -26,6 +26,7 @@ namespace CocosSharp
         internal byte Opacity = 255;
         Dictionary<int, CCNode> childrenByTag;
         int tag = -1;
+        bool disposed;
 
         public CCPoint Position { get; set; }
         public float PositionX { get => Position.X; set => Position = new CCPoint(value, Position.Y); }
@@ -72,10 +73,13 @@ namespace CocosSharp
 
         protected virtual void AddedToScene() { }
 
+        // A node has one parent at a time, and a disposed node is not used again.
         public void AddChild(CCNode child)
         {
-            if (child.Parent == this)
-                return;
+            if (child.Parent != null)
+                throw new InvalidOperationException("child already added; it can't be added again");
+            if (child.disposed)
+                throw new ObjectDisposedException(child.GetType().Name);
             children.Add(child);
             childrenByTag = null;
             child.Parent = this;
@@ -135,7 +139,11 @@ namespace CocosSharp
             return childrenByTag.TryGetValue(tag, out var found) ? found : null;
         }
 
-        public void Dispose() => Cleanup();
+        public void Dispose()
+        {
+            disposed = true;
+            Cleanup();
+        }
 
         // This node and those below it in tree order; only the visible ones when asked.
         internal List<CCNode> Tree(bool visibleOnly = false, List<CCNode> nodes = null)
