@@ -347,11 +347,14 @@ namespace CaveExplorer
         void Gold_IsTapped(object sender, System.EventArgs e)
         {
             // A shot is taken only when no other shot or explosion is running and the ship is
-            // below the top panel. IsExploding serializes the single shared bullet.
+            // below the top panel. IsExploding serializes the shots; each shot has a bullet of its
+            // own, and one left from an earlier shot goes first.
             if (IsExploding == false && ship.PositionY < screenHeight - 110)
             {
                 IsExploding = true;
                 tappedGold = (Gold)sender; tappedGold.Tapped = true;
+                RemoveAllChildrenByTag(123, true);
+                bullet = new Bullet();
                 bullet.Position = ship.Position;
                 AddChild(bullet);
                 //Do math
@@ -396,6 +399,8 @@ namespace CaveExplorer
             {
                 IsExploding = true;
                 tappedBomb = (Bomb)sender; tappedBomb.Tapped = true;
+                RemoveAllChildrenByTag(123, true);
+                bullet = new Bullet();
                 bullet.Position = ship.Position;
                 AddChild(bullet);
                 //Do math

@@ -137,23 +137,34 @@ namespace CaveExplorer.Tests
         [Fact]
         public void Job6_ShotHitsItsTargetAndTheWallOnItsWay()
         {
-            Node target = null;
+            var shots = new List<(Node Target, List<Node> Screen)>();
             IEnumerable<string> Script(Play p)
             {
-                // Left of the cave, where nothing reaches the ship; the target is shot when it is level with it.
-                foreach (var command in Play.Steer(683, 512, -40, 512).Concat(p.Until(screen => (target = p.Target(node => node.Y > 380 && node.Y < 500)) != null)))
+                // Left of the cave, where nothing reaches the ship; each target is shot when it is level with it.
+                foreach (var command in Play.Steer(683, 512, -40, 512))
                     yield return command;
-                yield return FormattableString.Invariant($"wait {(512f - target.Y) / 75}");
-                yield return $"touch began {target.X} 512";
-                yield return "wait 0.55";
-                yield return "show";
+                for (int shot = 0; shot < 2; shot++)
+                {
+                    Node target = null;
+                    foreach (var command in p.Until(screen => (target = p.Target(node => node.Y > 380 && node.Y < 500)) != null))
+                        yield return command;
+                    yield return FormattableString.Invariant($"wait {(512f - target.Y) / 75}");
+                    yield return $"touch began {target.X} 512";
+                    yield return "wait 0.55";
+                    yield return "show";
+                    shots.Add((target, p.Screen));
+                    yield return "wait 2";
+                }
             }
-            var play = Play.Run(Script);
+            Play.Run(Script);
 
-            Assert.Single(play.Screen, node => node.Text == "+ 50");
-            Assert.True(play.Shows("+10"));
-            Assert.Contains(play.Screen, node => node.Type == "CCParticleExplosion");
-            Assert.DoesNotContain(play.Screen, node => node.Type == target.Type && node.X == target.X && Math.Abs(node.Y - 550) < 64);
+            Assert.All(shots, shot =>
+            {
+                Assert.Single(shot.Screen, node => node.Text == "+ 50");
+                Assert.Contains(shot.Screen, node => node.Text == "+10");
+                Assert.Contains(shot.Screen, node => node.Type == "CCParticleExplosion");
+                Assert.DoesNotContain(shot.Screen, node => node.Type == shot.Target.Type && node.X == shot.Target.X && Math.Abs(node.Y - 550) < 64);
+            });
         }
 
         // The ship waits at the top, where nothing hurts it, for the floor after 500 rows.
