@@ -324,6 +324,7 @@ namespace CaveExplorer
                         hole = widthCount - 3;
                     }
                     StepUp = CCRandom.GetRandomInt(30, 60);
+                    maxRandomBomb = 4;
                     lastLeft = CCRandom.GetRandomInt(2, widthCount - hole - 2);
                     ship.PositionX = VisibleBoundsWorldspace.Center.X;
                     ship.PositionY = VisibleBoundsWorldspace.Center.Y;
