@@ -56,11 +56,9 @@ namespace CaveExplorerAndroid.Entities
         {
             if (IsUntouchable == false)
             {
-                Ship ship = new Ship();
-                CCNode node = new CCNode();
                 // The ship is found through its tag 10 on the same parent, so the ship must be a
                 // sibling for contact to be seen.
-                ship = (Ship)Parent.GetChildByTag(10);
+                Ship ship = (Ship)Parent.GetChildByTag(10);
 
                 if (ship != null)
                 {
@@ -76,11 +74,9 @@ namespace CaveExplorerAndroid.Entities
 
         private void CheckCollisionWithBullet(float T)
         {
-            Bullet bullet = new Bullet();
-            CCNode node = new CCNode();
             // Only the first child with tag 123 is tested, so when several bullets exist, the
             // others are never seen.
-            bullet = (Bullet)Parent.GetChildByTag(123);
+            Bullet bullet = (Bullet)Parent.GetChildByTag(123);
 
             if (bullet != null)
             {

@@ -108,9 +108,7 @@ namespace CaveExplorerAndroid.Entities
 
         private void CheckCollisionWithShip(float T)
         {
-            Ship ship = new Ship();
-            CCNode node = new CCNode();
-            ship = (Ship)Parent.GetChildByTag(10);
+            Ship ship = (Ship)Parent.GetChildByTag(10);
 
             if (ship != null)
             {
@@ -127,9 +125,7 @@ namespace CaveExplorerAndroid.Entities
 
         private void CheckCollisionWithBullet(float T)
         {
-            Bullet bullet = new Bullet();
-            CCNode node = new CCNode();
-            bullet = (Bullet)Parent.GetChildByTag(123);
+            Bullet bullet = (Bullet)Parent.GetChildByTag(123);
 
             if (bullet != null)
             {

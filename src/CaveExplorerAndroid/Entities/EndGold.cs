@@ -51,9 +51,7 @@ namespace CaveExplorerAndroid.Entities
 
         private void CheckCollisionWithShip(float T)
         {
-            Ship ship = new Ship();
-            CCNode node = new CCNode();
-            ship = (Ship)Parent.GetChildByTag(10);
+            Ship ship = (Ship)Parent.GetChildByTag(10);
 
             if (ship != null)
             {
