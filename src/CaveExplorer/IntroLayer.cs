@@ -367,7 +367,7 @@ namespace CaveExplorer
                 var middleMod = (int)(System.Math.Sqrt(System.Math.Pow(distY, 2) + System.Math.Pow(distX, 2)) / 8);
                 var targetPos = tappedGold.Position;
                 targetPos.Y += middleMod;
-                moveBullet = new CCMoveTo(0.5f, new CCPoint(targetPos));
+                moveBullet = new CCMoveTo(0.5f, targetPos);
                 bullet.RunActionAsync(moveBullet);
                 // The check is timed to match the 0.5 s CCMoveTo. IsExploding is cleared whether
                 // or not the bullet hit.
@@ -410,7 +410,7 @@ namespace CaveExplorer
                 var middleMod = (int)(System.Math.Sqrt(System.Math.Pow(distY, 2) + System.Math.Pow(distX, 2)) / 8);
                 var targetPos = tappedBomb.Position;
                 targetPos.Y += middleMod;
-                moveBullet = new CCMoveTo(0.5f, new CCPoint(targetPos));
+                moveBullet = new CCMoveTo(0.5f, targetPos);
                 bullet.RunActionAsync(moveBullet);
                 ScheduleOnce(CheckArrival, 0.5f);
             }

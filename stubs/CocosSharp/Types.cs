@@ -16,8 +16,6 @@ namespace CocosSharp
             Y = y;
         }
 
-        public CCPoint(CCPoint point) : this(point.X, point.Y) { }
-
         public bool IsNear(CCPoint point, float distance) =>
             (X - point.X) * (X - point.X) + (Y - point.Y) * (Y - point.Y) < distance * distance;
     }
