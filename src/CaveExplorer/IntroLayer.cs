@@ -226,8 +226,8 @@ namespace CaveExplorer
         private void Bomb_IsColidedWithBullet(object sender, System.EventArgs e)
         {
             var _bomb = (Bomb)sender;
-            // A bomb that a tapped bullet is already flying at is left for CheckArrival, so it
-            // does not score twice.
+            // A bomb that a tapped bullet is already flying at is left for CheckArrivalToBomb, so
+            // it does not score twice.
             if (_bomb.Tapped == false)
             {
                 score += 10;
@@ -412,11 +412,11 @@ namespace CaveExplorer
                 targetPos.Y += middleMod;
                 moveBullet = new CCMoveTo(0.5f, targetPos);
                 bullet.RunActionAsync(moveBullet);
-                ScheduleOnce(CheckArrival, 0.5f);
+                ScheduleOnce(CheckArrivalToBomb, 0.5f);
             }
         }
 
-        private void CheckArrival(float frameTimeInSeconds)
+        private void CheckArrivalToBomb(float frameTimeInSeconds)
         {
             if (bullet.Position.IsNear(moveBullet.PositionEnd, 15))
             {
