@@ -509,7 +509,6 @@ namespace CaveExplorer
                     Unschedule(RunGameLogic);
                     RemoveAllChildrenByTag(100, true);
                     RemoveAllChildrenByTag(123, true);
-                    RemoveAllChildrenByTag(100, true);
                     ship.Visible = false;
                     ShowStartAgainButton();
                 }
